@@ -1,0 +1,14 @@
+/*
+ * Which kind of serial-number header SetSerialNumberHeader builds.
+ */
+namespace XamarinDatalayerPCL.Enums
+{
+  public enum EnumSerialNumber
+  {
+    Regular,
+    CostumerSerialNumber,
+    DeviceDescription,
+    EngineeringSample,
+    NonVisible
+  }
+}

@@ -1,0 +1,57 @@
+/*
+ * Which part of a diagnostic register a telegram entry shows (TelegrammInfo/LogInfo Tel_Val); 10 is used by the PDF layout for values copied from the pages.
+ */
+namespace XamarinDatalayerPCL.Enums
+{
+  public enum EnumTel_Val
+  {
+    none = 0,
+    TelegrammVollst = 1,
+    R1 = 2,
+    R2 = 3,
+    HiByte_R2_4BitSt1 = 4,
+    HiByte_R2_4BitSt2 = 5,
+    HiByte_R2_3BitSt2 = 6,
+    LoByte_LoHiNibbleR2_4BitSt2 = 7,
+    HiByte_LoHiNibbleR2_4BitSt2 = 8,
+    LoByte_HiLoNibbleR2_4BitSt2 = 9,
+    LoByte_R2_3BitSt2 = 11,
+    LoByte_R1_3BitSt1 = 12,
+    R1lo = 13,
+    R1hi = 14,
+    R2lo = 15,
+    R2hi = 16,
+    LoByte_R1_bit0 = 100,
+    LoByte_R1_bit1 = 101,
+    LoByte_R1_bit2 = 102,
+    LoByte_R1_bit3 = 103,
+    LoByte_R1_bit4 = 104,
+    LoByte_R1_bit5 = 105,
+    LoByte_R1_bit6 = 106,
+    LoByte_R1_bit7 = 107,
+    HiByte_R1_bit0 = 108,
+    HiByte_R1_bit1 = 109,
+    HiByte_R1_bit2 = 110,
+    HiByte_R1_bit3 = 111,
+    HiByte_R1_bit4 = 112,
+    HiByte_R1_bit5 = 113,
+    HiByte_R1_bit6 = 114,
+    HiByte_R1_bit7 = 115,
+    LoByte_R2_bit0 = 200,
+    LoByte_R2_bit1 = 201,
+    LoByte_R2_bit2 = 202,
+    LoByte_R2_bit3 = 203,
+    LoByte_R2_bit4 = 204,
+    LoByte_R2_bit5 = 205,
+    LoByte_R2_bit6 = 206,
+    LoByte_R2_bit7 = 207,
+    HiByte_R2_bit0 = 208,
+    HiByte_R2_bit1 = 209,
+    HiByte_R2_bit2 = 210,
+    HiByte_R2_bit3 = 211,
+    HiByte_R2_bit4 = 212,
+    HiByte_R2_bit5 = 213,
+    HiByte_R2_bit6 = 214,
+    HiByte_R2_bit7 = 215
+  }
+}
