@@ -6,6 +6,7 @@
  */
 using System;
 using System.ComponentModel;
+using XamarinDatalayerPCL.Base;
 using XamarinDatalayerPCL.Misc;
 
 namespace XamarinDatalayerPCL.DAO

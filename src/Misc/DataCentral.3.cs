@@ -16,7 +16,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO.Compression;
 using System.Linq;
-using CommunityToolkit.Maui.Core;
 using XamarinDatalayerPCL.DAO;
 using XamarinDatalayerPCL.Enums;
 using XamarinDatalayerPCL.Interfaces;

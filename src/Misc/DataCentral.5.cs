@@ -18,7 +18,6 @@ using XamarinDatalayerPCL.DAO;
 using XamarinDatalayerPCL.DBs;
 using XamarinDatalayerPCL.Devices;
 using XamarinDatalayerPCL.Enums;
-using XamarinDatalayerPCL.Services;
 
 namespace XamarinDatalayerPCL.Misc
 {

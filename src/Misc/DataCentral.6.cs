@@ -9,7 +9,6 @@
  */
 using ICSharpCode.SharpZipLib.Zip;
 using SQLite;
-using Syncfusion.Maui.Expander;
 using System.IO.Compression;
 using System.Linq;
 using System.Net.Mail;

@@ -16,7 +16,6 @@ using SQLite;
 using XamarinDatalayerPCL.Misc;
 using ICSharpCode.SharpZipLib.Zip;
 using XamarinDatalayerPCL.Enums;
-using XamarinDatalayerPCL.Statics;
 
 namespace XamarinDatalayerPCL.Misc
 {

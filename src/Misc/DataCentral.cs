@@ -20,6 +20,7 @@ using Microsoft.Maui.Controls;
 using XamarinDatalayerPCL.DAO;
 using XamarinDatalayerPCL.DBs;
 using XamarinDatalayerPCL.Enums;
+using XamarinDatalayerPCL.Devices;
 using XamarinDatalayerPCL.Interfaces;
 using DateTime = System.DateTime;
 using TimeSpan = System.TimeSpan;

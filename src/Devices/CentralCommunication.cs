@@ -1,0 +1,35 @@
+/*
+ * The session's communication object: the BLE link state, the live parameters read from the
+ * device and the commands passed on to the device link set by DataCentral.SetIConn.
+ */
+using System.Collections.ObjectModel;
+using XamarinDatalayerPCL.DAO;
+using XamarinDatalayerPCL.DataEvents;
+using XamarinDatalayerPCL.Misc;
+
+namespace XamarinDatalayerPCL.Devices
+{
+  public class CentralCommunication
+  {
+    private readonly DataCentral dataCentral;
+    private readonly int accessLevel;
+
+    public BLEData BLEData { get; } = new BLEData();
+
+    public ObservableCollection<DAOLiveParameter> LiveParameters { get; } = new ObservableCollection<DAOLiveParameter>();
+
+    public CentralCommunication(DataCentral dataCentral, int accessLevel)
+    {
+      this.dataCentral = dataCentral;
+      this.accessLevel = accessLevel;
+    }
+
+    /// <summary>
+    /// Throws when no device link has been set; the callers log that.
+    /// </summary>
+    public void sendLiveCommand(Helpers.KOMMANDO kommando, int parameterID, int wert)
+    {
+      DataCentral.comm.SendLiveCommand(kommando, parameterID, wert);
+    }
+  }
+}
