@@ -70,6 +70,35 @@ namespace XamarinDatalayerPCL.Tests
     }
 
     [Fact]
+    public void UnknownOldAndSelectedDevicesTakeTheirOwnCataloguePaths()
+    {
+      var dc = Session.Central(Session.Catalogue());
+      dc.SetConnectTyp(EnumConnectTyp.ConnectUSB);
+      int unknown = dc.AddNewDeviceSimpleWithID(0);
+      int oldES = dc.AddNewDeviceSimpleWithID(2);
+      int selected = dc.AddNewDeviceSimpleWithID(0);
+      foreach (var (i, artNr) in new[] { (unknown, 7), (oldES, 0) })
+      {
+        var raw = dc.GetDAOGeraetSimpleAtIndex(i).dAODeviceRawData;
+        dc.GetDAOGeraetSimpleAtIndex(i).DeviceVersion = "1.0";
+        raw.GetDiagnoseRegisterAtIndex(0).SetValues(3 << 8, artNr, new byte[] { 0, 50 });
+        raw.GetDiagnoseRegisterAtIndex(1).SetValues(12, 0, new byte[0]);
+        raw.GetDiagnoseRegisterAtIndex(7).SetValues(1, 0, new byte[0]);
+        dc.SetDAODeviceSimpleTelegrams(i);
+      }
+      dc.GetDAOGeraetSimpleAtIndex(selected).ArticleNr = "xx R 007 S005";
+      dc.SetDAODeviceSimpleDeviceSelection(selected);
+
+      var u = dc.GetDAOGeraetSimpleAtIndex(unknown);
+      Assert.Equal((EnumDeviceTyp.UndefinedDevice, "xx R 007 XXX", 21, true), (u.dAODevice.DeviceTyp, u.ArticleNr, u.dAODeviceFamilyVersions.FamVersion_ID, u.NotListedInDatabase));
+      var o = dc.GetDAOGeraetSimpleAtIndex(oldES);
+      Assert.Equal((EnumDeviceTyp.oldES, 11, 1, true), (o.dAODevice.DeviceTyp, o.dAODeviceList.Geraete_ID, o.dAODeviceFamily.GeraeteFam_ID, o.NotListedInDatabase));
+      var s = dc.GetDAOGeraetSimpleAtIndex(selected);
+      Assert.Equal((EnumDeviceTyp.DeviceSelection, 22, 2, 3, "0", true), (s.dAODevice.DeviceTyp, s.dAOParaDeviceVersion.FamVersion_ID, s.dAODevice.DP_ID, s.Visu_ID, s.dAODevice.PE_Filenummer, s.NotListedInDatabase));
+      Assert.True(s.IsDataComplete);
+    }
+
+    [Fact]
     public void RegistersWithoutSymbolOrRegister9GiveMarkedArticleNumber()
     {
       var dc = Session.Central(Session.Catalogue());

@@ -58,6 +58,21 @@ namespace XamarinDatalayerPCL.Tests
     }
 
     [Fact]
+    public void LiveSettingDecidesHowTheMotorInputIsLogged()
+    {
+      var dc = Session.Central(Session.Catalogue());
+      int i = Session.Connect(dc);
+      dc.GetDAOGeraetSimpleAtIndex(i).dAODeviceRawData.GetDiagnoseRegisterAtIndex(50).SetValues(34768, 0, new byte[0]);
+      var info = new LogInfo { Anzeigetyp_ID = (int)Enums.EnumDisplayTyp.IM_MultiFunk_MotTempIn_p904 };
+      var setting = new DAOLiveParameter((int)Enums.EnumParameterID.SK_IN_Settings, "1");
+      dc.cC.LiveParameters.Add(setting);
+
+      Assert.Equal(20.0, dc.CalculateValueForLog(7, info));
+      setting.Value = "3";
+      Assert.Equal(7, dc.CalculateValueForLog(7, info));
+    }
+
+    [Fact]
     public void PageLedTakesTheMostSevereStateOfItsEntries()
     {
       var f = Session.Catalogue(
