@@ -23,8 +23,9 @@ class AppFiles : ISQLConnectionService, IFileHelperService
     if (Directory.Exists(dir)) Directory.Delete(dir, true);
     Directory.CreateDirectory(dir);
   }
-  public SQLiteConnection GetDiagnosticConnection() => new SQLiteConnection(Path.Combine(Dir, "diagnostic.db"));
-  public SQLiteConnection GetLocalConnection() => new SQLiteConnection(Path.Combine(Dir, "local.db"));
+  SQLiteConnection diagnostic, local;
+  public SQLiteConnection GetDiagnosticConnection() => diagnostic ??= new SQLiteConnection(Path.Combine(Dir, "diagnostic.db"));
+  public SQLiteConnection GetLocalConnection() => local ??= new SQLiteConnection(Path.Combine(Dir, "local.db"));
   public bool FileExists(string path) => File.Exists(path);
   public void AppendText(string path, string text)
   {
@@ -69,7 +70,7 @@ static class Program
   /// </summary>
   static void LoadCatalogue(string path, AppFiles files)
   {
-    using var db = files.GetDiagnosticConnection();
+    var db = files.GetDiagnosticConnection();
     foreach (var t in new[] { typeof(DAODeviceList), typeof(DAODeviceFamily), typeof(DAODeviceFamilyVersions), typeof(DAOParaDeviceVersion), typeof(LogInfo), typeof(StatusUniversell), typeof(TelegrammInfo), typeof(PDFInfo), typeof(DAOParaFormat), typeof(Fehlerliste), typeof(FehlerFreierWert), typeof(Uebersetzung) })
       db.CreateTable(t);
     int n = 0;

@@ -47,6 +47,12 @@ namespace XamarinDatalayerPCL.Tests
 
       dc.GetIMDiagrammData("Zeit;A\r\nbroken\r\n", out correct);
       Assert.False(correct);
+
+      var n = Environment.NewLine;
+      var saved = dc.ReadLiveData(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("Zeit;A[DI1];B[F2];" + n + "5;1;2;" + n)));
+      Assert.Equal(new[] { "A[DI1]", "B[F2]" }, saved.legendenText);
+      Assert.Equal(new[] { 23, 0 }, saved.Einheit_ID);
+      Assert.Equal(2.0, saved.werte[1][0].Value);
     }
 
     [Fact]

@@ -15,8 +15,9 @@ namespace XamarinDatalayerPCL.Tests
   class Files : ISQLConnectionService, IFileHelperService
   {
     public readonly string Dir = Directory.CreateTempSubdirectory("dl").FullName;
-    public SQLiteConnection GetDiagnosticConnection() => new SQLiteConnection(Path.Combine(Dir, "diag.db"));
-    public SQLiteConnection GetLocalConnection() => new SQLiteConnection(Path.Combine(Dir, "local.db"));
+    SQLiteConnection diagnostic, local;
+    public SQLiteConnection GetDiagnosticConnection() => diagnostic ??= new SQLiteConnection(Path.Combine(Dir, "diag.db"));
+    public SQLiteConnection GetLocalConnection() => local ??= new SQLiteConnection(Path.Combine(Dir, "local.db"));
     public bool FileExists(string path) => File.Exists(path);
     public void AppendText(string path, string text)
     {
@@ -34,7 +35,7 @@ namespace XamarinDatalayerPCL.Tests
     public static Files Catalogue(params object[] extra)
     {
       var f = new Files();
-      using var db = f.GetDiagnosticConnection();
+      var db = f.GetDiagnosticConnection();
       foreach (var t in new[] { typeof(DAODeviceList), typeof(DAODeviceFamily), typeof(DAODeviceFamilyVersions), typeof(DAOParaDeviceVersion), typeof(LogInfo), typeof(StatusUniversell), typeof(TelegrammInfo), typeof(PDFInfo), typeof(DAOParaFormat), typeof(Fehlerliste), typeof(FehlerFreierWert), typeof(Uebersetzung) })
         db.CreateTable(t);
       db.Insert(new DAODeviceFamily { GeraeteFam_ID = 1, FamArtikel = "R007" });
