@@ -23,8 +23,7 @@ namespace XamarinDatalayerPCL.Misc
     /// </summary>
     public enum KOMMANDO
     {
-      ParaLesen,
-      ParaSchreiben
+      ParaLesen
     }
 
     public static bool GetBitStatus(int wert, int bit)
