@@ -11,17 +11,15 @@ namespace XamarinDatalayerPCL.Devices
 {
   public class CentralCommunication
   {
-    private readonly DataCentral dataCentral;
-    private readonly int accessLevel;
-
     public BLEData BLEData { get; } = new BLEData();
 
     public ObservableCollection<DAOLiveParameter> LiveParameters { get; } = new ObservableCollection<DAOLiveParameter>();
 
+    /// <summary>
+    /// DataCentral.Init hands in the session and its access level; nothing here needs them yet.
+    /// </summary>
     public CentralCommunication(DataCentral dataCentral, int accessLevel)
     {
-      this.dataCentral = dataCentral;
-      this.accessLevel = accessLevel;
     }
 
     /// <summary>
