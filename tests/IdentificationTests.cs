@@ -90,7 +90,7 @@ namespace XamarinDatalayerPCL.Tests
       dc.SetDAODeviceSimpleDeviceSelection(selected);
 
       var u = dc.GetDAOGeraetSimpleAtIndex(unknown);
-      Assert.Equal((EnumDeviceTyp.UndefinedDevice, "xx R 007 XXX", 21, true), (u.dAODevice.DeviceTyp, u.ArticleNr, u.dAODeviceFamilyVersions.FamVersion_ID, u.NotListedInDatabase));
+      Assert.Equal((EnumDeviceTyp.UndefinedDevice, "xx R 007 XXX", 21, true, true), (u.dAODevice.DeviceTyp, u.ArticleNr, u.dAODeviceFamilyVersions.FamVersion_ID, u.NotListedInDatabase, u.RestrictedDevice));
       var o = dc.GetDAOGeraetSimpleAtIndex(oldES);
       Assert.Equal((EnumDeviceTyp.oldES, 11, 1, true), (o.dAODevice.DeviceTyp, o.dAODeviceList.Geraete_ID, o.dAODeviceFamily.GeraeteFam_ID, o.NotListedInDatabase));
       var s = dc.GetDAOGeraetSimpleAtIndex(selected);
@@ -101,8 +101,9 @@ namespace XamarinDatalayerPCL.Tests
     [Fact]
     public void RegistersWithoutSymbolOrRegister9GiveMarkedArticleNumber()
     {
-      var dc = Session.Central(Session.Catalogue());
+      var dc = Session.Central(Session.Catalogue(new DBs.DAODeviceList { Geraete_ID = 12, Fam_ID = 1, Artikelnr = "", AppVariante = 1 }));
       int i = dc.AddNewDeviceSimpleWithID(0);
+      Assert.Equal(12, dc.GetDAOGeraetSimpleAtIndex(i).dAODeviceList.Geraete_ID);
       dc.SetArticelNr(new byte[] { 0, 65 }, 42, i);
       Assert.Equal("xx X 042 XXX", dc.GetArticelNr(i));
       Assert.Equal(99, dc.GetDAOGeraetSimpleAtIndex(i).dAODevice.DP_ID);

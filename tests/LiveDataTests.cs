@@ -75,5 +75,30 @@ namespace XamarinDatalayerPCL.Tests
       Assert.Empty(pdf[1]);
       Assert.Equal("230", pdf[2][0].Wert);
     }
+
+    [Fact]
+    public void ReportParameterListShowsEachValueInItsFormatAndKeepsLaterEntries()
+    {
+      var f = Session.Catalogue(
+        new PDFInfo { PDFInfo_ID = 1, DP_ID = 2, Visu_ID = 3, PDFBlock_ID = 1, Tel_ID = 21, Tel_Val = 2, Anzeigetyp_ID = (int)EnumDisplayTyp.action_parameterEinstellen },
+        new PDFInfo { PDFInfo_ID = 2, DP_ID = 2, Visu_ID = 3, PDFBlock_ID = 1, Tel_ID = 21, Tel_Val = 2, Anzeigetyp_ID = (int)EnumDisplayTyp.type_spannung },
+        new DAOParaFormat { DP_ID = 2, Visu_ID = 3, Parameter_ID = 5, Formatierung = "off=0/on=4" });
+      var dc = Session.Central(f);
+      int i = Session.Connect(dc);
+      dc.GetDAOGeraetSimpleAtIndex(i).dAODeviceRawData.GetDiagnoseRegisterAtIndex(21).SetValues(230, 0, new byte[0]);
+      DAOParaRegister Para(int id, int typ, string format, int wert, double divisor = 1, string visuIDs = null) =>
+        new DAOParaRegister { Wert = wert, paraObj = new DAOParameter { Parameter_ID = id, Sichtbar = true, ParaTyp = typ, Formatierung = format, Divisor = divisor, VisuIDs = visuIDs } };
+      int value = (int)EnumParaTyp.TYP_LOCK, alarm = (int)EnumParaTyp.TYP_ALARM;
+      var paras = new List<DAOParaRegister> { Para(1, value, "%3.1f", 1296, 100), Para(2, value, "%4.2f", 305, 100), Para(3, value, "%4.2f", 3996, 1000),
+        Para(4, value, "%6.3f", 1005, 1000), Para(6, value, "%3.1z", 123, 10), Para(5, alarm, "a/b", 4, visuIDs: "3"), Para(7, alarm, "a/b", 5) };
+      dc.GetDAOGeraetSimpleAtIndex(i).dAOParaRegister = paras;
+
+      var list = Assert.Single(dc.PdfFüllen(2, 3)[0], e => e.ParaList != null).ParaList;
+      Assert.Equal(new[] { "__Überschrift__", " 13,0", " 3,05", " 4,00", " 1,005", " 12,3", "on", "5" }, list.Select(d => d.Wert));
+
+      paras.Add(Para(8, alarm, "x=0/y", 1));
+      var pdf = dc.PdfFüllen(2, 3);
+      Assert.Equal("230", Assert.Single(pdf[0]).Wert);
+    }
   }
 }

@@ -393,7 +393,10 @@ namespace XamarinDatalayerPCL.Misc
                                     einheit.Add(0);
                                 }
                             }
-
+                            else
+                            {
+                                einheit.Add(0);
+                            }
                         }
                         res.legendenText = Legende1.ToArray();
                         res.Einheit_ID = einheit.ToArray();

@@ -105,11 +105,11 @@ namespace XamarinDatalayerPCL.Misc
                 if (daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamily != null)
                 {
                     daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceList =
-                        diagnosticDB.GetDeviceViaFamID(
+                        diagnosticDB.GetDevice(daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).ArticleNr,
                             daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamily.GeraeteFam_ID, appVariante);
-                    // When the first device-list query returns null, the same query is issued once
-                    // more. Only a non-null result from that second call marks the device as
-                    // restricted.
+                    // When the exact match by article number returns null, any device of the
+                    // family is used. Only a non-null result from that fallback marks the device
+                    // as restricted.
                     if (daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceList == null)
                     {
                         daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceList =
@@ -629,11 +629,13 @@ namespace XamarinDatalayerPCL.Misc
                     deviceSimple.dAODeviceFamily =
                         diagnosticDB.GetDeviceFamiliy(deviceSimple.dAODeviceList.Fam_ID);
                     // Here the parameter version is found by device ID alone, and the family
-                    // version by the parameter version's FamVersion_ID.
+                    // version by the parameter version's FamVersion_ID; without a parameter
+                    // version the family version stays unset.
                     deviceSimple.dAOParaDeviceVersion =
                         diagnosticDB.GetParaDeviceVersion(deviceSimple.dAODeviceList.Geraete_ID);
-                    deviceSimple.dAODeviceFamilyVersions =
-                        diagnosticDB.GetDeviceFamilyVersion(deviceSimple.dAOParaDeviceVersion.FamVersion_ID);
+                    if (deviceSimple.dAOParaDeviceVersion != null)
+                        deviceSimple.dAODeviceFamilyVersions =
+                            diagnosticDB.GetDeviceFamilyVersion(deviceSimple.dAOParaDeviceVersion.FamVersion_ID);
                 }
 
                 // The DAODevice is attached just before the add, so the stored object carries

@@ -619,10 +619,10 @@ public partial class DataCentral
                     else res = 0;
                     break;
                 case EnumDisplayTyp.Wert2NKS_Div1000:
-                    // 65535 gives 0. Values above 32758 are shifted down by 65536, so 65000 gives
+                    // 65535 gives 0. Values above 32767 are shifted down by 65536, so 65000 gives
                     // -536 and so -0.536, while 32000 gives 32.0.
                     if (wx == 65535) res = 0;
-                    else if (wx > 32758)
+                    else if (wx > 32767)
                     {
                         wx = wx - 65536;
                         res = wx / 1000d;

@@ -43,6 +43,9 @@ namespace XamarinDatalayerPCL.Misc
                 int index = 0;
                 foreach (var pInfo in pdfinfoList)
                 {
+                  // A failing entry is logged and left out; the entries after it still follow.
+                  try
+                  {
                     DAOPdfValue pdfvalue = new DAOPdfValue();
 
                     pdfvalue.AnzeigeTyp = pInfo.Anzeigetyp_ID;
@@ -775,18 +778,17 @@ namespace XamarinDatalayerPCL.Misc
                                             // is a text=value pair: "x=0/y=4" with value 4 shows
                                             // the localized "y".
                                             var txtsplit = formatierung.Split('/');
-                                            // Whether pairs are used is decided from the
-                                            // parameter's own format string, even when the text
-                                            // list above came from the database.
-                                            bool raw = para.GetFormatierung().Contains("=");
+                                            // Whether pairs are used is decided from the same
+                                            // format the text list above came from.
+                                            bool raw = formatierung.Contains("=");
                                             double max = para.GetMax();
 
                                             if (raw == false)
                                             {
 
-                                                // A raw value outside the list throws an exception;
-                                                // the outer catch then ends the whole method early.
-                                                daoDisplay1.Wert = GetLocalizedString(txtsplit[para.GetWert()]);
+                                                // A raw value outside the list is shown as the
+                                                // number itself.
+                                                daoDisplay1.Wert = para.GetWert() < txtsplit.Length ? GetLocalizedString(txtsplit[para.GetWert()]) : para.GetWert().ToString();
                                             }
                                             else
                                             {
@@ -904,10 +906,12 @@ namespace XamarinDatalayerPCL.Misc
                                         case "%4.1f":
                                         case "%5.1f":
                                         case "%6.1f":
-                                            // One decimal: the whole part goes to sig2 and the
-                                            // tenths, rounded, to sigkomma, joined by a comma.
-                                            // 12.34 gives "12,3".
+                                            // One decimal: the value is rounded to tenths first,
+                                            // then the whole part goes to sig2 and the tenths to
+                                            // sigkomma, joined by a comma. 12.34 gives "12,3" and
+                                            // 12.96 gives "13,0".
                                             sig1 = ",";
+                                            paraWert = Math.Round(paraWert, 1);
                                             remainder_s = Math.Floor(paraWert);
                                             sig2 = remainder_s.ToString();
                                             remainder_h = Math.Round(paraWert % 1 * 10);
@@ -917,23 +921,23 @@ namespace XamarinDatalayerPCL.Misc
                                         case "%3.1z":
                                         case "%4.1z":
                                         case "%5.1z":
-                                            // Works like the .1f cases, but the fraction times 10
-                                            // is printed as computed, without rounding.
+                                            // Works like the .1f cases.
                                             sig1 = ",";
+                                            paraWert = Math.Round(paraWert, 1);
                                             remainder_s = Math.Floor(paraWert);
                                             sig2 = remainder_s.ToString();
-                                            remainder_h = paraWert % 1 * 10;
+                                            remainder_h = Math.Round(paraWert % 1 * 10);
                                             sigkomma = remainder_h.ToString();
                                             break;
 
                                         case "%3.2z":
-                                            // Puts the fraction times 100 into sigkomma, also
-                                            // without rounding.
+                                            // Works like the .2f cases.
                                             sig1 = ",";
+                                            paraWert = Math.Round(paraWert, 2);
                                             remainder_s = Math.Floor(paraWert);
                                             sig2 = remainder_s.ToString();
-                                            remainder_h = paraWert % 1 * 100;
-                                            sigkomma = remainder_h.ToString();
+                                            remainder_h = Math.Round(paraWert % 1 * 100);
+                                            sigkomma = remainder_h.ToString("00");
                                             break;
 
                                         case "%6.1z":
@@ -941,12 +945,14 @@ namespace XamarinDatalayerPCL.Misc
                                             // Splits the whole part by 60 into sig3 and sig2 and
                                             // puts the tenths into sigkomma. text1 names the
                                             // larger unit: hour for unit 1, otherwise minute.
-                                            // 125.5 gives "2", the label, then "5,5".
+                                            // 125.5 gives "2", the label, then "5,5". The value
+                                            // is rounded to tenths first.
+                                            paraWert = Math.Round(paraWert, 1);
                                             remainder_s = Math.Floor(paraWert / 60);
                                             sig3 = remainder_s.ToString();
                                             remainder_h = Math.Floor(paraWert % 60);
                                             sig2 = remainder_h.ToString();
-                                            remainder_s = paraWert % 1 * 10;
+                                            remainder_s = Math.Round(paraWert % 1 * 10);
                                             sigkomma = remainder_s.ToString();
 
                                             if (para.GetEinheit() == 1)
@@ -962,14 +968,15 @@ namespace XamarinDatalayerPCL.Misc
                                         case "%6.2z":
                                         case "%7.2z":
                                             sig1 = ",";
-                                            // Uses the same split as %6.1z, but with the
-                                            // hundredths floored.
+                                            // Uses the same split as %6.1z, but with the value
+                                            // rounded to hundredths, padded to two digits.
+                                            paraWert = Math.Round(paraWert, 2);
                                             remainder_s = Math.Floor(paraWert / 60);
                                             sig3 = remainder_s.ToString();
                                             remainder_h = Math.Floor(paraWert % 60);
                                             sig2 = remainder_h.ToString();
-                                            remainder_s = Math.Floor(paraWert % 1 * 100);
-                                            sigkomma = remainder_s.ToString();
+                                            remainder_s = Math.Round(paraWert % 1 * 100);
+                                            sigkomma = remainder_s.ToString("00");
 
                                             if (para.GetEinheit() == 1)
                                             {
@@ -983,11 +990,11 @@ namespace XamarinDatalayerPCL.Misc
 
                                         case "%4.2h":
                                             {
-                                                // The value times 100, truncated to int, is split
+                                                // The value times 100, rounded to int, is split
                                                 // into its high byte before the dot and its low byte
                                                 // after it, padded to two digits. rem 258 (0x0102)
                                                 // gives "1.02".
-                                                int rem = (int)(paraWert * 100);
+                                                int rem = (int)Math.Round(paraWert * 100);
                                                 sigkomma = ((rem & 0xFF00) >> 8).ToString() + "." + (rem & 0xFF).ToString("D2");
                                                 break;
                                             }
@@ -996,21 +1003,24 @@ namespace XamarinDatalayerPCL.Misc
                                         case "%5.2f":
                                         case "%6.2f":
                                             sig1 = ",";
-                                            // Two decimals, rounded, so 3.456 gives "3,46".
+                                            // Two decimals, rounded and padded, so 3.456 gives
+                                            // "3,46", 3.05 gives "3,05" and 3.996 gives "4,00".
+                                            paraWert = Math.Round(paraWert, 2);
                                             remainder_s = Math.Floor(paraWert);
                                             sig2 = remainder_s.ToString();
                                             remainder_h = Math.Round(paraWert % 1 * 100);
-                                            sigkomma = remainder_h.ToString();
+                                            sigkomma = remainder_h.ToString("00");
                                             break;
 
                                         case "%6.3f":
                                             sig1 = ",";
-                                            // Three decimals, rounded from the fraction times
-                                            // 1000.
+                                            // Three decimals, rounded and padded, so 1.005 gives
+                                            // "1,005".
+                                            paraWert = Math.Round(paraWert, 3);
                                             remainder_s = Math.Floor(paraWert);
                                             sig2 = remainder_s.ToString();
                                             remainder_h = Math.Round(paraWert % 1 * 1000);
-                                            sigkomma = remainder_h.ToString();
+                                            sigkomma = remainder_h.ToString("000");
                                             break;
 
                                         default:
@@ -1100,13 +1110,16 @@ namespace XamarinDatalayerPCL.Misc
                         Pdfdisplay.Add(new List<DAOPdfValue>());
                     }
                     Pdfdisplay.ElementAt(blocknummer).Add(pdfvalue);
+                  }
+                  catch (Exception ex)
+                  {
+                    INTError.ErrEintrag(TAG + ".PdfFüllen", ex);
+                  }
                 }
             } 
             catch(Exception ex)
             {
-                // Any exception stops the loop, whether it comes from one entry or from one
-                // parameter. The blocks filled so far are returned, and the entry that failed is
-                // not in them.
+                // Only a failing layout query ends here, with no blocks.
                 INTError.ErrEintrag(TAG + ".PdfFüllen", ex);
             }
             return Pdfdisplay;

@@ -168,8 +168,13 @@ namespace XamarinDatalayerPCL.Misc
                 daoFactory = new DAOFactory();
                 if (cC != null)
                 {
+                    cC.BLEData.PropertyChanged -= BLEData_PropertyChanged;
                     cC = null;
                 }
+                // A reset stops the old low-signal countdown; the next weak reading starts the new
+                // timer.
+                DataCenterDispatcherTimer?.Stop();
+                TimerRunning = false;
                 cC = new CentralCommunication(this, accessLevel);
                 // Drives the low-signal watch; only changes to the "BLESignal" property are acted
                 // on.
@@ -404,9 +409,9 @@ namespace XamarinDatalayerPCL.Misc
                 string diagrammtimename;
                 bool fastcounter = true;
                 long timspan;
-                // timeraster / 1000 is integer division, so 1000 ms gives 1 and 2500 ms gives 2.
-                // With timcounter 120 and 1000 ms the label is "120s".
-                timspan = timcounter * (timeraster / 1000);
+                // Whole seconds since the start: timcounter 120 at 1000 ms gives "120s", and
+                // timcounter 3 at 500 ms gives "1s".
+                timspan = timcounter * timeraster / 1000;
                 // From sample 600 on, the label switches to minutes and points are buffered. For
                 // example, timcounter 600 at 1000 ms gives 600 / 60 = "10min".
                 if (timcounter > 599)
