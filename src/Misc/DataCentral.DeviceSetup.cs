@@ -44,7 +44,6 @@ namespace XamarinDatalayerPCL.Misc
                 daoGeraet.Visu_ID             = Helpers.GetHighByte(xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetValue1());
                 daoGeraet.dAODevice.DeviceTyp = EnumDeviceTyp.UndefinedDevice;
                 int artNr                     = Helpers.GetArtHNr(xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetValue2());
-                long dummy1                   = xDAORohdaten.GetDiagnoseRegisterAtIndex(7).GetValue2();
                 // The raw bytes of register 0 are logged before the range check, so they appear in
                 // the log even for out-of-range article numbers.
                 INTError.LogEintragen("Byte fuer visuID + ArtikelNr: " +
@@ -77,11 +76,11 @@ namespace XamarinDatalayerPCL.Misc
                     // The record is keyed by the triple DP_ID, article number and serial number. A
                     // device with the same DP_ID and serial but another article number counts as a
                     // different record.
-                    DAODevice? temp = myDB.getDevice(daoGeraet.dAODevice.DP_ID, artNr, daoGeraet.dAODevice.Seriennr);
+                    DAODevice? storedDevice = myDB.getDevice(daoGeraet.dAODevice.DP_ID, artNr, daoGeraet.dAODevice.Seriennr);
                     // When no record exists, one is created with PTC types and empty description,
                     // system, customer and location. Otherwise the stored types and text fields
                     // are copied onto this device.
-                    if (temp == null)
+                    if (storedDevice == null)
                     {
                         //Gerät in die lokale Datenbank schreiben
                         myDB.addDevice(daoGeraet.dAODevice.DP_ID, artNr, daoGeraet.dAODevice.Seriennr, EnumMotorTyp.PTC, EnumEinzelTyp.PTC, EnumEinzelTyp.PTC, "", "", "", "");
@@ -89,13 +88,13 @@ namespace XamarinDatalayerPCL.Misc
                     else
                     {
                         //Daten vom Gerät kopieren
-                        daoGeraet.dAODevice.Motortyp    = temp.Motortyp;
-                        daoGeraet.dAODevice.HeissgasTyp = temp.HeissgasTyp;
-                        daoGeraet.dAODevice.OelTyp      = temp.OelTyp;
-                        daoGeraet.dAODevice.Bezeichnung = temp.Bezeichnung;
-                        daoGeraet.dAODevice.anlage      = temp.anlage;
-                        daoGeraet.dAODevice.kunde       = temp.kunde;
-                        daoGeraet.dAODevice.standort    = temp.standort;
+                        daoGeraet.dAODevice.Motortyp    = storedDevice.Motortyp;
+                        daoGeraet.dAODevice.HeissgasTyp = storedDevice.HeissgasTyp;
+                        daoGeraet.dAODevice.OelTyp      = storedDevice.OelTyp;
+                        daoGeraet.dAODevice.Bezeichnung = storedDevice.Bezeichnung;
+                        daoGeraet.dAODevice.anlage      = storedDevice.anlage;
+                        daoGeraet.dAODevice.kunde       = storedDevice.kunde;
+                        daoGeraet.dAODevice.standort    = storedDevice.standort;
                     }            
                 }
                 // The family is found through FamArtikel. A null result skips the whole chain, and
@@ -149,16 +148,16 @@ namespace XamarinDatalayerPCL.Misc
                             // The version string is parsed with the invariant culture, so "2.3"
                             // reads as 2.3 on any device locale. An empty string throws a
                             // FormatException, and the catch then leaves IsDataComplete unset.
-                            double test = Convert.ToDouble(daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).DeviceVersion, CultureInfo.InvariantCulture);
+                            double DoubleVersion = Convert.ToDouble(daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).DeviceVersion, CultureInfo.InvariantCulture);
                             bool found  = false;
-                            foreach (DAODeviceFamilyVersions dao in listDAODeviceFamilyVersions)
+                            foreach (DAODeviceFamilyVersions familyVersion in listDAODeviceFamilyVersions)
                             {
                                 // Both bounds are inclusive, and the first range in ascending
                                 // order wins. With ranges 1.0–1.9 and 2.0–2.9, version "2.3"
                                 // selects the second range.
-                                if (test >= dao.vonVersion && test <= dao.bisVersion)
+                                if (DoubleVersion >= familyVersion.vonVersion && DoubleVersion <= familyVersion.bisVersion)
                                 {
-                                    daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamilyVersions = dao;
+                                    daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamilyVersions = familyVersion;
                                     found = true;
                                     break;
                                 }
@@ -606,7 +605,6 @@ namespace XamarinDatalayerPCL.Misc
                 deviceSimple.dAODeviceRawData = newRaw;
                 // The family-article is set from the new, not yet read raw-data block and the
                 // index computed above.
-                long dummy1 = newRaw.GetDiagnoseRegisterAtIndex(7).GetValue2();
                 int artNr = Helpers.GetArtHNr(newRaw.GetDiagnoseRegisterAtIndex(0).GetValue2());
                 SetFamArtikel(newRaw.GetDiagnoseRegisterAtIndex(0).GetLastMessage(), artNr, index);
                 DAODevice device = new DAODevice()
@@ -750,8 +748,7 @@ namespace XamarinDatalayerPCL.Misc
             double result = double.MaxValue;
             try
             {
-                int temp = GetTel_Val(GeräteIndex, info.Tel_ID, info.Tel_Val);
-                result = CalculateValueForLog(temp, info);
+                result = CalculateValueForLog(GetTel_Val(GeräteIndex, info.Tel_ID, info.Tel_Val), info);
             }
             catch (Exception ex)
             {

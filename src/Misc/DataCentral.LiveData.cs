@@ -154,14 +154,14 @@ namespace XamarinDatalayerPCL.Misc
                         // column is parsed with double.Parse in the current culture. A row with
                         // more value columns than there are series makes ElementAt throw, which
                         // ends parsing through the outer catch.
-                        var tmp = Lines[i].Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
+                        var fields = Lines[i].Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
 
                         // 0 -Sec  1 - NTC...
-                        for (int u = 1; u < tmp.Length; u++)
+                        for (int u = 1; u < fields.Length; u++)
                         {
                             // Example: row "5;3;2" adds point ("5", 3) to series 0 and ("5", 2) to
                             // series 1.
-                            diagrammWerteTyp3.ElementAt(u - 1).Add(new DiagrammValues(tmp[0], double.Parse(tmp[u])));
+                            diagrammWerteTyp3.ElementAt(u - 1).Add(new DiagrammValues(fields[0], double.Parse(fields[u])));
                         }
                     }
                     else if (Lines[i].Length > 2)
@@ -418,16 +418,16 @@ namespace XamarinDatalayerPCL.Misc
                         // Empty lines, such as the one after a final line break, are skipped.
                         if (Lines[i].Length > 0)
                         {
-                            var tmp = Lines[i].Split(new[] { ";" }, StringSplitOptions.None);
+                            var fields = Lines[i].Split(new[] { ";" }, StringSplitOptions.None);
 
                             // 0 -Sec  1 - NTC...
                             for (int u = 1; u < count; u++)
                             {
                                 // Example: row "t;4;7;" fills series 0 with ("t", 4) and series 1
                                 // with ("t", 7); the field after the last semicolon is never read.
-                                // A row with fewer fields than the header makes tmp[u] throw,
+                                // A row with fewer fields than the header makes fields[u] throw,
                                 // which ends parsing through the inner catch.
-                                diagrammWerteTyp3.ElementAt(u - 1).Add(new DiagrammValues(tmp[0], double.Parse(tmp[u])));
+                                diagrammWerteTyp3.ElementAt(u - 1).Add(new DiagrammValues(fields[0], double.Parse(fields[u])));
                             }
                         }
                     }
@@ -520,22 +520,22 @@ namespace XamarinDatalayerPCL.Misc
                 // type leaves the device untouched.
                 if ((ConnectTyp == EnumConnectTyp.ConnectUSB) || (ConnectTyp == EnumConnectTyp.ConnectBLE))
                 {
-                    DAODeviceRawData tmp = daoFactory.GetDAORohdatenAtIndex(DeviceIndex);
+                    DAODeviceRawData xDAORohdaten = daoFactory.GetDAORohdatenAtIndex(DeviceIndex);
 
                     // Values in registers 0, 1, 7 and 9 mark a known device. SetUpKnownDevice is
                     // async void, so this call returns at its first await and is not awaited here;
                     // that method handles its own failures.
-                    if (tmp.GetDiagnoseRegisterAtIndex(0).GetIsValue() && tmp.GetDiagnoseRegisterAtIndex(1).GetIsValue() && tmp.GetDiagnoseRegisterAtIndex(7).GetIsValue() && tmp.GetDiagnoseRegisterAtIndex(9).GetIsValue())
+                    if (xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetIsValue() && xDAORohdaten.GetDiagnoseRegisterAtIndex(1).GetIsValue() && xDAORohdaten.GetDiagnoseRegisterAtIndex(7).GetIsValue() && xDAORohdaten.GetDiagnoseRegisterAtIndex(9).GetIsValue())
                     {
                         INTError.DatEintragen("Add Known Device " + DeviceIndex.ToString());
                         SetUpKnownDevice(DeviceIndex);
                     }
-                    else if (tmp.GetDiagnoseRegisterAtIndex(0).GetIsValue() && tmp.GetDiagnoseRegisterAtIndex(1).GetIsValue() && tmp.GetDiagnoseRegisterAtIndex(7).GetIsValue())
+                    else if (xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetIsValue() && xDAORohdaten.GetDiagnoseRegisterAtIndex(1).GetIsValue() && xDAORohdaten.GetDiagnoseRegisterAtIndex(7).GetIsValue())
                     {
                         // With registers 0, 1 and 7 holding values but not 9, the second value of
                         // register 0 decides the path: nonzero leads to unknown-device setup, zero
                         // to old-ES setup.
-                        if (tmp.GetDiagnoseRegisterAtIndex(0).GetValue2() != 0)
+                        if (xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetValue2() != 0)
                         {
                             INTError.DatEintragen("Add Unknown Device " + DeviceIndex.ToString());
                             SetUpUnknownDevice(DeviceIndex);
@@ -567,15 +567,15 @@ namespace XamarinDatalayerPCL.Misc
                 // log entries. It does nothing unless registers 0, 1 and 7 all hold values.
                 if (ConnectTyp == EnumConnectTyp.ConnectDemo)
                 {
-                    DAODeviceRawData tmp = daoFactory.GetDAORohdatenAtIndex(DeviceIndex);
-                    DAODeviceSimpleNew tmp2 = daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex);
-                    if (tmp.GetDiagnoseRegisterAtIndex(0).GetIsValue() && tmp.GetDiagnoseRegisterAtIndex(1).GetIsValue() && tmp.GetDiagnoseRegisterAtIndex(7).GetIsValue() && tmp.GetDiagnoseRegisterAtIndex(9).GetIsValue())
+                    DAODeviceRawData xDAORohdaten = daoFactory.GetDAORohdatenAtIndex(DeviceIndex);
+                    DAODeviceSimpleNew daoGeraet = daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex);
+                    if (xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetIsValue() && xDAORohdaten.GetDiagnoseRegisterAtIndex(1).GetIsValue() && xDAORohdaten.GetDiagnoseRegisterAtIndex(7).GetIsValue() && xDAORohdaten.GetDiagnoseRegisterAtIndex(9).GetIsValue())
                     {
                         SetUpKnownDevice(DeviceIndex);
                     }
-                    else if (tmp.GetDiagnoseRegisterAtIndex(0).GetIsValue() && tmp.GetDiagnoseRegisterAtIndex(1).GetIsValue() && tmp.GetDiagnoseRegisterAtIndex(7).GetIsValue())
+                    else if (xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetIsValue() && xDAORohdaten.GetDiagnoseRegisterAtIndex(1).GetIsValue() && xDAORohdaten.GetDiagnoseRegisterAtIndex(7).GetIsValue())
                     {
-                        if (tmp.GetDiagnoseRegisterAtIndex(0).GetValue2() != 0)
+                        if (xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetValue2() != 0)
                         {
                             SetUpUnknownDevice(DeviceIndex);
                         }
@@ -622,66 +622,65 @@ namespace XamarinDatalayerPCL.Misc
             try
             {
                 // The raw register data and the device entry share DeviceIndex in daoFactory.
-                DAODeviceRawData tmp = daoFactory.GetDAORohdatenAtIndex(DeviceIndex);
-                DAODeviceSimpleNew tmp2 = daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex);
+                DAODeviceRawData xDAORohdaten = daoFactory.GetDAORohdatenAtIndex(DeviceIndex);
+                DAODeviceSimpleNew daoGeraet = daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex);
 
                 // Register 1 supplies the serial number. Register 0 supplies both the Visu_ID (the
                 // high byte of its first value) and the article number (derived from its second
                 // value by GetArtHNr).
-                tmp2.dAODevice.Seriennr = (int)tmp.GetDiagnoseRegisterAtIndex(1).GetValue();
-                tmp2.Visu_ID = Helpers.GetHighByte(tmp.GetDiagnoseRegisterAtIndex(0).GetValue1());
-                tmp2.dAODevice.DeviceTyp = EnumDeviceTyp.DefinedDevice;
-                int V_ArticelNr = Helpers.GetArtHNr(tmp.GetDiagnoseRegisterAtIndex(0).GetValue2());
-                tmp.GetDiagnoseRegisterAtIndex(7).GetValue2();
+                daoGeraet.dAODevice.Seriennr = (int)xDAORohdaten.GetDiagnoseRegisterAtIndex(1).GetValue();
+                daoGeraet.Visu_ID = Helpers.GetHighByte(xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetValue1());
+                daoGeraet.dAODevice.DeviceTyp = EnumDeviceTyp.DefinedDevice;
+                int V_ArticelNr = Helpers.GetArtHNr(xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetValue2());
 
                 // Logs register 0's last raw message for tracing the Visu_ID and article number.
-                INTError.LogEintragen("Byte fuer visuID + ArtikelNr: " + Helpers.Message2string(tmp.GetDiagnoseRegisterAtIndex(0).GetLastMessage()));
+                INTError.LogEintragen("Byte fuer visuID + ArtikelNr: " + Helpers.Message2string(xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetLastMessage()));
 
                 // Only article numbers 0 to 999 go through article, family and local-database
                 // setup; outside that range FamArtikel is not set here.
                 if ((V_ArticelNr >= 0) && (V_ArticelNr <= 999))
                 {
-                    SetArticelNr(tmp.GetDiagnoseRegisterAtIndex(0).GetLastMessage(), V_ArticelNr, DeviceIndex);
-                    SetFamArtikel(tmp.GetDiagnoseRegisterAtIndex(0).GetLastMessage(), V_ArticelNr, DeviceIndex);
+                    SetArticelNr(xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetLastMessage(), V_ArticelNr, DeviceIndex);
+                    SetFamArtikel(xDAORohdaten.GetDiagnoseRegisterAtIndex(0).GetLastMessage(), V_ArticelNr, DeviceIndex);
 
                     // The PTC defaults are assigned first, so a new device is both shown and
                     // stored with them; a stored entry overrides them below.
-                    tmp2.dAODevice.Motortyp = EnumMotorTyp.PTC;
-                    tmp2.dAODevice.HeissgasTyp = EnumEinzelTyp.PTC;
-                    tmp2.dAODevice.OelTyp = EnumEinzelTyp.PTC;
+                    daoGeraet.dAODevice.Motortyp = EnumMotorTyp.PTC;
+                    daoGeraet.dAODevice.HeissgasTyp = EnumEinzelTyp.PTC;
+                    daoGeraet.dAODevice.OelTyp = EnumEinzelTyp.PTC;
 
                     LocalDatabase ldb = new LocalDatabase(intspectorImpl);
                     // Looks up the device in the local database by DP_ID, article number and
                     // serial number. When none is found, it is added with the PTC defaults and
                     // four empty text fields.
-                    DAODevice tmp3 = ldb.getDevice(tmp2.dAODevice.DP_ID, V_ArticelNr, tmp2.dAODevice.Seriennr);
+                    DAODevice storedDevice = ldb.getDevice(daoGeraet.dAODevice.DP_ID, V_ArticelNr, daoGeraet.dAODevice.Seriennr);
 
-                    if (tmp3 == null)
+                    if (storedDevice == null)
                     {
-                        ldb.addDevice(tmp2.dAODevice.DP_ID, V_ArticelNr, tmp2.dAODevice.Seriennr, EnumMotorTyp.PTC, EnumEinzelTyp.PTC, EnumEinzelTyp.PTC, "", "", "", "");
+                        ldb.addDevice(daoGeraet.dAODevice.DP_ID, V_ArticelNr, daoGeraet.dAODevice.Seriennr, EnumMotorTyp.PTC, EnumEinzelTyp.PTC, EnumEinzelTyp.PTC, "", "", "", "");
                     }
                     else
                     {
                         // A stored entry replaces the defaults with its saved types and its
                         // Bezeichnung, anlage, kunde and standort fields.
-                        tmp2.dAODevice.Motortyp = tmp3.Motortyp;
-                        tmp2.dAODevice.HeissgasTyp = tmp3.HeissgasTyp;
-                        tmp2.dAODevice.OelTyp = tmp3.OelTyp;
-                        tmp2.dAODevice.Bezeichnung = tmp3.Bezeichnung;
-                        tmp2.dAODevice.anlage = tmp3.anlage;
-                        tmp2.dAODevice.kunde = tmp3.kunde;
-                        tmp2.dAODevice.standort = tmp3.standort;
+                        daoGeraet.dAODevice.Motortyp = storedDevice.Motortyp;
+                        daoGeraet.dAODevice.HeissgasTyp = storedDevice.HeissgasTyp;
+                        daoGeraet.dAODevice.OelTyp = storedDevice.OelTyp;
+                        daoGeraet.dAODevice.Bezeichnung = storedDevice.Bezeichnung;
+                        daoGeraet.dAODevice.anlage = storedDevice.anlage;
+                        daoGeraet.dAODevice.kunde = storedDevice.kunde;
+                        daoGeraet.dAODevice.standort = storedDevice.standort;
                     }
                 }
                 // The family codes A000 and S000 go to old-ES setup instead of being matched
                 // against the diagnostic database.
-                if (tmp2.FamArtikel != ("A000") && tmp2.FamArtikel != ("S000"))
+                if (daoGeraet.FamArtikel != ("A000") && daoGeraet.FamArtikel != ("S000"))
                 {
 
                     // Matching runs in four steps, each needing the result of the one before:
                     // family by FamArtikel, then device list, then family version, then parameter
                     // version.
-                    daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamily = diagnosticDB.GetDeviceFamilyViaFamArtikel(tmp2.FamArtikel);
+                    daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamily = diagnosticDB.GetDeviceFamilyViaFamArtikel(daoGeraet.FamArtikel);
                     if (daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamily != null)
                     {
                         // First tries an exact match by article number within the family and the
@@ -705,22 +704,22 @@ namespace XamarinDatalayerPCL.Misc
                             {
                                 // Sorted ascending by vonVersion, so the last entry has the
                                 // highest start version and serves as the default.
-                                List<DAODeviceFamilyVersions> tmpFV = diagnosticDB.GetAllDeviceFamilyVersions(daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamily.GeraeteFam_ID);
-                                tmpFV = tmpFV.OrderBy(o => o.vonVersion).ToList();
-                                daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamilyVersions = tmpFV[tmpFV.Count - 1];
+                                List<DAODeviceFamilyVersions> listDAODeviceFamilyVersions = diagnosticDB.GetAllDeviceFamilyVersions(daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamily.GeraeteFam_ID);
+                                listDAODeviceFamilyVersions = listDAODeviceFamilyVersions.OrderBy(o => o.vonVersion).ToList();
+                                daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamilyVersions = listDAODeviceFamilyVersions[listDAODeviceFamilyVersions.Count - 1];
                                 // Parsed with the invariant culture, so the dot is the decimal
                                 // separator whatever the phone's language.
-                                double DoubleVersion = Convert.ToDouble(daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).DeviceVersion, CultureInfo.InvariantCulture); ;
+                                double DoubleVersion = Convert.ToDouble(daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).DeviceVersion, CultureInfo.InvariantCulture);
                                 Boolean found = false;
 
                                 // Takes the first range where vonVersion <= version <= bisVersion.
                                 // Example: with ranges 1.0–1.9 and 2.0–2.9, version "2.3" picks
                                 // the second range, while "3.1" matches none.
-                                foreach (DAODeviceFamilyVersions tmp1 in tmpFV)
+                                foreach (DAODeviceFamilyVersions familyVersion in listDAODeviceFamilyVersions)
                                 {
-                                    if ((DoubleVersion >= tmp1.vonVersion) && (DoubleVersion <= tmp1.bisVersion))
+                                    if ((DoubleVersion >= familyVersion.vonVersion) && (DoubleVersion <= familyVersion.bisVersion))
                                     {
-                                        daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamilyVersions = tmp1;
+                                        daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamilyVersions = familyVersion;
                                         found = true;
                                         break;
                                     }
@@ -730,7 +729,7 @@ namespace XamarinDatalayerPCL.Misc
                                 // device is marked restricted, as in the device-list fallback.
                                 if (!found)
                                 {
-                                    daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamilyVersions = tmpFV[tmpFV.Count - 1];
+                                    daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamilyVersions = listDAODeviceFamilyVersions[listDAODeviceFamilyVersions.Count - 1];
 
                                     if (daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamilyVersions != null)
                                     {
@@ -743,12 +742,12 @@ namespace XamarinDatalayerPCL.Misc
                                 // Candidate parameter versions for this device, family version,
                                 // DP_ID and Visu_ID; zero candidates leave dAOParaDeviceVersion as
                                 // it was.
-                                var tmp1 = diagnosticDB.GetAllPossibleDAOParaDeviceVersion(daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceList.Geraete_ID, daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamilyVersions.FamVersion_ID, daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODevice.DP_ID, daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).Visu_ID);
-                                if (tmp1.Count == 1)
+                                var paraDeviceVersions = diagnosticDB.GetAllPossibleDAOParaDeviceVersion(daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceList.Geraete_ID, daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODeviceFamilyVersions.FamVersion_ID, daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODevice.DP_ID, daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).Visu_ID);
+                                if (paraDeviceVersions.Count == 1)
                                 {
-                                    daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAOParaDeviceVersion = tmp1[0];
+                                    daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAOParaDeviceVersion = paraDeviceVersions[0];
                                 }
-                                else if (tmp1.Count > 1)
+                                else if (paraDeviceVersions.Count > 1)
                                 {
                                     // manchmal ist dann der Wert for dem ersten Start 0 , dann eine andere oder eine 0000 Datei muss gelesen werden
 
@@ -780,7 +779,7 @@ namespace XamarinDatalayerPCL.Misc
                                         // value is chosen.
                                         int FileTyp = Helpers.ConvertToConfigFilePE(daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAODevice.PE_Filenummer);
 
-                                        foreach (DAOParaDeviceVersion item in tmp1)
+                                        foreach (DAOParaDeviceVersion item in paraDeviceVersions)
                                         {
                                             if (item.ConfigFile_PE == FileTyp)
                                             {
@@ -793,14 +792,14 @@ namespace XamarinDatalayerPCL.Misc
                                         // candidate is used.
                                         if (daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAOParaDeviceVersion == null)
                                         {
-                                            daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAOParaDeviceVersion = tmp1[0];
+                                            daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAOParaDeviceVersion = paraDeviceVersions[0];
                                         }
                                     }
                                     else
                                     {
                                         // When the file number never arrives, the first candidate
                                         // is used.
-                                        daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAOParaDeviceVersion = tmp1[0];
+                                        daoFactory.GetDAOGeraetSimpleAtIndex(DeviceIndex).dAOParaDeviceVersion = paraDeviceVersions[0];
                                     }
 
                                 }
