@@ -88,7 +88,6 @@ namespace XamarinDatalayerPCL.DAO
 
       set
       {
-        int ID = ParameterID;
         SetProperty(ref _Value, value);
 
       }
@@ -99,7 +98,6 @@ namespace XamarinDatalayerPCL.DAO
       get { return _Min; }
       set
       {
-        int ID = ParameterID;
         SetProperty(ref _Min, value);
       }
     }
@@ -109,7 +107,6 @@ namespace XamarinDatalayerPCL.DAO
       get { return _Max; }
       set
       {
-        int ID = ParameterID;
         SetProperty(ref _Max, value);
       }
     }

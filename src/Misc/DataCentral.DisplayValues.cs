@@ -37,8 +37,6 @@ namespace XamarinDatalayerPCL.Misc
             string wert = "";
 
             Int64 tvalue1 = 0, tvalue2 = 0, e;
-            int tmpInt;
-            double tmpD;
 
             // Casting an int to an enum does not check it, so an ID with no named member reaches
             // the default branch and is logged.
@@ -149,8 +147,7 @@ namespace XamarinDatalayerPCL.Misc
                         // before the final / 10.0. Example: wxValue 100, tvalue1 0, tvalue2 5000,
                         // e 6000 gives 100 * 1000 / 200 = 500, plus 5000 minus 5000 = 500, shown
                         // as "50".
-                        tmpD = (((wxValue - tvalue1) * (e - tvalue2)) / (200 - tvalue1) + tvalue2 - 5000) / 10.0;
-                        wert = tmpD.ToString();
+                        wert = ((((wxValue - tvalue1) * (e - tvalue2)) / (200 - tvalue1) + tvalue2 - 5000) / 10.0).ToString();
                     }
                     break;
 
@@ -218,8 +215,7 @@ namespace XamarinDatalayerPCL.Misc
                     {
                         // One decimal place by dividing by 10, e.g. 123 gives "12.3".
                         // double.ToString uses the current culture's decimal separator.
-                        tmpD = wxValue / 10.0;
-                        wert = tmpD.ToString();
+                        wert = (wxValue / 10.0).ToString();
                     }
                     break;
 
@@ -232,8 +228,7 @@ namespace XamarinDatalayerPCL.Misc
                         wert = "^^";
                     else
                     {
-                        tmpD = wxValue / 10.0;
-                        wert = tmpD.ToString();
+                        wert = (wxValue / 10.0).ToString();
                     }
                     break;
 
@@ -245,39 +240,33 @@ namespace XamarinDatalayerPCL.Misc
                     {
                         wxValue = wxValue - 0xffff - 1;
                     }
-                    tmpD = wxValue / 100.0;
-                    wert = tmpD.ToString();
+                    wert = (wxValue / 100.0).ToString();
                     break;
 
                 case Enums.EnumDisplayTyp.Wert3NKS:
                     // Three implied decimals, e.g. 1234 gives "1.234"; no placeholder values are
                     // mapped here.
-                    tmpD = wxValue / 1000.0;
-                    wert = tmpD.ToString();
+                    wert = (wxValue / 1000.0).ToString();
                     break;
 
                 case Enums.EnumDisplayTyp.Wert_Mul0_25:
 
-                    tmpD = wxValue * 0.25;
-                    wert = tmpD.ToString();
+                    wert = (wxValue * 0.25).ToString();
                     break;
 
                 case Enums.EnumDisplayTyp.Wert_Mul4:
 
-                    tmpInt = wxValue * 4;
-                    wert = tmpInt.ToString();
+                    wert = (wxValue * 4).ToString();
                     break;
 
                 case Enums.EnumDisplayTyp.Wert_Mul10:
 
-                    tmpInt = wxValue * 10;
-                    wert = tmpInt.ToString();
+                    wert = (wxValue * 10).ToString();
                     break;
 
                 case Enums.EnumDisplayTyp.Wert_Div50:
                     // Integer division truncates, e.g. 149 / 50 gives "2".
-                    tmpInt = wxValue / 50;
-                    wert = tmpInt.ToString();
+                    wert = (wxValue / 50).ToString();
                     break;
 
                 case Enums.EnumDisplayTyp.Wert_Div60_Zeit:
@@ -294,8 +283,7 @@ namespace XamarinDatalayerPCL.Misc
 
                 case Enums.EnumDisplayTyp.Wert_Mul60:
 
-                    tmpInt = wxValue * 60;
-                    wert = tmpInt.ToString();
+                    wert = (wxValue * 60).ToString();
                     break;
 
                 case Enums.EnumDisplayTyp.Wert_Mul600:
@@ -312,15 +300,13 @@ namespace XamarinDatalayerPCL.Misc
 
                 case Enums.EnumDisplayTyp.Wert_Mul3600:
 
-                    tmpInt = wxValue * 3600;
-                    wert = tmpInt.ToString();
+                    wert = (wxValue * 3600).ToString();
                     break;
 
                 case Enums.EnumDisplayTyp.Wert_Div3600:
 
                     // Integer division drops partial hours, e.g. 7199 gives "1".
-                    tmpInt = wxValue / 3600;
-                    wert = tmpInt.ToString();
+                    wert = (wxValue / 3600).ToString();
                     break;
 
 

@@ -240,8 +240,7 @@ namespace XamarinDatalayerPCL.Misc
                                 }
                                 else
                                 {
-                                    double um1khz = wert / 10.0;
-                                    werttxt = um1khz.ToString();
+                                    werttxt = (wert / 10.0).ToString();
                                 }
                                 break;
                             case EnumDisplayTyp.type_stromRS485:
@@ -254,8 +253,7 @@ namespace XamarinDatalayerPCL.Misc
                                     wert = wert - 65535 - 1;
 
                                 }
-                                double i = wert / 100.0;
-                                werttxt = i.ToString();
+                                werttxt = (wert / 100.0).ToString();
                                 break;
                             case EnumDisplayTyp.type_temp_S4:
                                 // Shown in thousandths, so a raw 23500 gives 23.5.
@@ -471,8 +469,7 @@ namespace XamarinDatalayerPCL.Misc
                                 break;
                             case EnumDisplayTyp.type_mona_mwert:
                                 // Counts in quarter steps, so a raw 7 gives 1.75.
-                                double istat = wert * 0.25;
-                                werttxt = istat.ToString();
+                                werttxt = (wert * 0.25).ToString();
                                 break;
                             case EnumDisplayTyp.type_of_int8:
                                 break;
@@ -480,8 +477,7 @@ namespace XamarinDatalayerPCL.Misc
                                 break;
                             case EnumDisplayTyp.type_com_R_ri:
                                 // Integer division by 50 drops the remainder, so 149 gives 2.
-                                int robo = wert / 50;
-                                werttxt = robo.ToString();
+                                werttxt = (wert / 50).ToString();
                                 break;
 
                             case EnumDisplayTyp.type_mon_kapazit:
@@ -497,8 +493,7 @@ namespace XamarinDatalayerPCL.Misc
                                 }
                                 else
                                 {
-                                    double f = wert / 10.0;
-                                    werttxt =  f.ToString();
+                                    werttxt = (wert / 10.0).ToString();
                                 }
                                 break;
 

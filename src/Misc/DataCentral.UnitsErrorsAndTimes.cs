@@ -609,11 +609,11 @@ namespace XamarinDatalayerPCL.Misc
                                         // BitsVon 4 and BitsBis 7, 0x1A2B >> 4 is 0x1A2, the mask
                                         // is 15 and the field is 2.
                                         int z2 = z >> bitVon;
-                                        int bildmaske = (int)System.Math.Pow(2, bitbis - bitVon + 1) - 1;
+                                        int bitmaske = (int)System.Math.Pow(2, bitbis - bitVon + 1) - 1;
 
                                         // The field is scaled by Multiplikator and then divided by
                                         // Divisor; with 3 and 2, the field value 2 becomes 3.
-                                        float z1 = (z2 & bildmaske) * wert.Multiplikator / wert.Divisor;
+                                        float z1 = (z2 & bitmaske) * wert.Multiplikator / wert.Divisor;
                                         // Each value is appended with its unit and a comma, so the
                                         // finished text ends with ", ". The unit is resolved for
                                         // GetActualDevice() rather than for a passed device index.
@@ -1137,7 +1137,7 @@ namespace XamarinDatalayerPCL.Misc
                     }
                     else
                     {
-                        gesOperatingTime_string = ((int)(overallOperatingTime / 60)).ToString() + ":" + string.Format("{0:00}", overallOperatingTime % 60) + " " + GetLocalizedString("e_Hour");
+                        gesOperatingTime_string = (overallOperatingTime / 60).ToString() + ":" + string.Format("{0:00}", overallOperatingTime % 60) + " " + GetLocalizedString("e_Hour");
                     }
                 }
             }
@@ -1190,7 +1190,7 @@ namespace XamarinDatalayerPCL.Misc
                     }
                     else
                     {
-                        gesOperatingTime_string = ((int)(overallOperatingTime / 60)).ToString() + ":" + string.Format("{0:00}", overallOperatingTime % 60) + " " + GetLocalizedString("e_Hour");
+                        gesOperatingTime_string = (overallOperatingTime / 60).ToString() + ":" + string.Format("{0:00}", overallOperatingTime % 60) + " " + GetLocalizedString("e_Hour");
                     }
                 }
             }
@@ -1233,8 +1233,8 @@ namespace XamarinDatalayerPCL.Misc
                     // four: 30, 10, 10 and 50 give a part of 50 and a total of 100.
                     // Helpers.GetPercent computes the value, and "F1" formats it with one decimal
                     // in the current culture.
-                    int overcallOperatingTime = (int)(i1 + i2 + i3 + i4);
-                    gesOperatingTime_string = Helpers.GetPercent((int)i1 + (int)i2 + (int)i3, overcallOperatingTime).ToString("F1");
+                    int overallOperatingTime = (int)(i1 + i2 + i3 + i4);
+                    gesOperatingTime_string = Helpers.GetPercent((int)i1 + (int)i2 + (int)i3, overallOperatingTime).ToString("F1");
                 }
             }
             catch (Exception ex)

@@ -442,7 +442,7 @@ namespace XamarinDatalayerPCL.Misc
                         // n goes to list index n - 1.
                         if (fastcounter == true)
                         {
-                            DiagrammValues diavals = new XamarinDatalayerPCL.DAO.DiagrammValues(diagrammtimename, (double)value);
+                            DiagrammValues diavals = new XamarinDatalayerPCL.DAO.DiagrammValues(diagrammtimename, value);
                             daoFactory.GetDAOGeraetSimpleAtIndex(AktuellesGeraet).liveData.werte.ElementAt(info.PositionInListe - 1).Add(diavals);
                             // Set to -1 so the increment after the loop brings it back to 0. While
                             // in fast mode, slot 0 is always the next slot once slow mode starts.
@@ -452,7 +452,7 @@ namespace XamarinDatalayerPCL.Misc
                         {
                             // In slow mode points are held back instead of added one by one, and
                             // only this row is filled for this sample.
-                            diagrammFeld[DiagrammZähler, info.PositionInListe - 1] = new XamarinDatalayerPCL.DAO.DiagrammValues(diagrammtimename, (double)value);
+                            diagrammFeld[DiagrammZähler, info.PositionInListe - 1] = new XamarinDatalayerPCL.DAO.DiagrammValues(diagrammtimename, value);
                         }
                     }
                 }
@@ -746,23 +746,23 @@ namespace XamarinDatalayerPCL.Misc
                 // change nothing, not even DP_ID.
                 if (this.daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).FamArtikel == null)
                 {
-                    if ((int)byteExtra[1] == 49) // Symbol 1
+                    if (byteExtra[1] == 49) // Symbol 1
                     {
                         // FamArtikel is null here, and concatenating null with "A" yields "A".
                         daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).FamArtikel = daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).FamArtikel + "A";
                         daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).dAODevice.DP_ID = 1;
                     }
-                    else if ((int)byteExtra[1] == 50) //Symbol 2
+                    else if (byteExtra[1] == 50) //Symbol 2
                     {
                         daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).FamArtikel = daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).FamArtikel + "R";
                         daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).dAODevice.DP_ID = 2;
                     }
-                    else if ((int)byteExtra[1] == 51) ///Symbol 3
+                    else if (byteExtra[1] == 51) ///Symbol 3
                     {
                         daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).FamArtikel = daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).FamArtikel + "S";
                         daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).dAODevice.DP_ID = 3;
                     }
-                    else if ((int)byteExtra[1] == 54) ///Symbol 6
+                    else if (byteExtra[1] == 54) ///Symbol 6
                     {
                         daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).FamArtikel = daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).FamArtikel + "A";
                         daoFactory.GetDAOGeraetSimpleAtIndex(GeräteIndex).dAODevice.DP_ID = 6;
