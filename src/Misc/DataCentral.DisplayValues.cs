@@ -155,7 +155,7 @@ namespace XamarinDatalayerPCL.Misc
                     // Unlike the earlier calculations, this reads register 208 of the device at
                     // GetActualDevice(). Its low nibble must be 1 or 2 before the value, offset by
                     // 32768 and divided by 100, is shown with one decimal; e.g. 32918 gives "1.5".
-                    e = daoFactory.GetDAORohdatenAtIndex(GetActualDevice()).GetDiagnoseRegisterAtIndex(208).GetLowNibble1();
+                    e = daoFactory.GetDAORohdatenAtIndex(GetActualDevice()).GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetLowNibble1();
                     if (e > 0 && e < 3)
                         wert = String.Format("{0:0.0}", (wxValue - 32768) / 100.0);
                     else
@@ -165,7 +165,7 @@ namespace XamarinDatalayerPCL.Misc
                 case Enums.EnumDisplayTyp.Berechnung6:
                     // Same conversion as Berechnung5, gated on the high nibble of register 208
                     // instead of the low one.
-                    e = daoFactory.GetDAORohdatenAtIndex(GetActualDevice()).GetDiagnoseRegisterAtIndex(208).GetHighNibble1();
+                    e = daoFactory.GetDAORohdatenAtIndex(GetActualDevice()).GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetHighNibble1();
                     if (e > 0 && e < 3)
                         wert = String.Format("{0:0.0}", (wxValue - 32768) / 100.0);
                     else
@@ -175,7 +175,7 @@ namespace XamarinDatalayerPCL.Misc
                 case Enums.EnumDisplayTyp.Berechnung7:
                     // Stricter than Berechnung5: only a low nibble of exactly 2 shows the value,
                     // and 1 gives "--".
-                    e = daoFactory.GetDAORohdatenAtIndex(GetActualDevice()).GetDiagnoseRegisterAtIndex(208).GetLowNibble1();
+                    e = daoFactory.GetDAORohdatenAtIndex(GetActualDevice()).GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetLowNibble1();
                     if (e == 2)
                         wert = String.Format("{0:0.0}", (wxValue - 32768) / 100.0);
                     else

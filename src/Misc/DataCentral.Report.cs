@@ -355,7 +355,7 @@ namespace XamarinDatalayerPCL.Misc
                                 // whether T1 is shown; only 1 or 2 show the value. The value is
                                 // offset by 32768, read in hundredths and shown with one decimal,
                                 // so 34768 gives "20.0".
-                                long h1 = daoFactory.GetDAORohdatenAtIndex(GetActualDevice()).GetDiagnoseRegisterAtIndex(208).GetLowNibble1();
+                                long h1 = daoFactory.GetDAORohdatenAtIndex(GetActualDevice()).GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetLowNibble1();
                                 if (h1 > 0 && h1 < 3)
                                 {
                                     werttxt = string.Format("{0:0.0}", (wert - 32768) / 100.0);
@@ -368,7 +368,7 @@ namespace XamarinDatalayerPCL.Misc
                             case EnumDisplayTyp.type_Temp_T2:
                                 // T2 uses the high nibble of the same register, with the same rule
                                 // of 1 or 2 and the same scaling.
-                                long h2 = daoFactory.GetDAORohdatenAtIndex(GetActualDevice()).GetDiagnoseRegisterAtIndex(208).GetHighNibble1();
+                                long h2 = daoFactory.GetDAORohdatenAtIndex(GetActualDevice()).GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetHighNibble1();
                                 if (h2 > 0 && h2 < 3)
                                 {
                                     werttxt = string.Format("{0:0.0}", (wert - 32768) / 100.0);
@@ -504,7 +504,7 @@ namespace XamarinDatalayerPCL.Misc
                             case EnumDisplayTyp.type_Temp_T0:
                                 // T0 accepts only low nibble 2 of register 208, a narrower rule
                                 // than the 1 or 2 that T1 accepts on the same nibble.
-                                long h0 = daoFactory.GetDAORohdatenAtIndex(GetActualDevice()).GetDiagnoseRegisterAtIndex(208).GetLowNibble1();
+                                long h0 = daoFactory.GetDAORohdatenAtIndex(GetActualDevice()).GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetLowNibble1();
                                 if (h0 == 2)
                                 {
                                     werttxt = string.Format("{0:0.0}", (wert - 32768) / 100.0);

@@ -492,7 +492,7 @@ public partial class DataCentral
                     // The setting is the high nibble of the first half of register 208. 1 or 2
                     // converts the offset temperature, 3 passes wx through, and other values give
                     // 0.
-                    long im_stellung_tin2 = daoFactory.GetAktiveDAORohdaten().GetDiagnoseRegisterAtIndex(208).GetHighNibble1();
+                    long im_stellung_tin2 = daoFactory.GetAktiveDAORohdaten().GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetHighNibble1();
                     if (im_stellung_tin2 > 0 && im_stellung_tin2 < 3) res = (wx - 32768) / 100d;
                     else if (im_stellung_tin2 > 2 && im_stellung_tin2 < 4) res = wx;
                     else res = 0;
@@ -526,7 +526,7 @@ public partial class DataCentral
                     // The setting is the low nibble of the second half of register 208. 1 or 2
                     // passes wx through, higher settings turn it into 0 or 1, and 0 or negative
                     // settings give 0. The brace-free elses bind as in the motor temperature case.
-                    long im_stellung_leit1 = daoFactory.GetAktiveDAORohdaten().GetDiagnoseRegisterAtIndex(208).GetLowNibble2();
+                    long im_stellung_leit1 = daoFactory.GetAktiveDAORohdaten().GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetLowNibble2();
                     if (im_stellung_leit1 > 0 && im_stellung_leit1 < 3)
                         res = wx;
                     else if (im_stellung_leit1 > 2)
@@ -592,7 +592,7 @@ public partial class DataCentral
                 case EnumDisplayTyp.IM_MultiFunk_LekaIn2:
                     // The setting is the high nibble of the second half of register 208, mapped
                     // the same way as the LekaIn1 case above.
-                    long im_stellung_leit2 = daoFactory.GetAktiveDAORohdaten().GetDiagnoseRegisterAtIndex(208).GetHighNibble2();
+                    long im_stellung_leit2 = daoFactory.GetAktiveDAORohdaten().GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetHighNibble2();
                     if (im_stellung_leit2 > 0 && im_stellung_leit2 < 3) res = wx;
                     else if (im_stellung_leit2 > 2)
                         if (wx > 0) res = 1;

@@ -262,7 +262,7 @@ namespace XamarinDatalayerPCL.Misc
                             long i78v1 = long.MaxValue;
                             foreach (DAOLiveParameter liveParameter in cC.LiveParameters)
                             {
-                                if (liveParameter.ParameterID == 904)
+                                if (liveParameter.ParameterID == (int)EnumParameterID.SK_IN_Settings)
                                 {
                                     // Convert.ToInt32 turns a null string into 0 and throws on
                                     // non-numeric text. The exception is caught at the end of the
@@ -300,7 +300,7 @@ namespace XamarinDatalayerPCL.Misc
                             // Same rule as above (1 or 2 gives temperature, 3 gives ohm), read
                             // from the low first nibble of register 208; the other nibbles of that
                             // register drive the three register-based inputs further down.
-                            long i81v1 = daoFactory.GetDAORohdatenAtIndex(GeräteIndex).GetDiagnoseRegisterAtIndex(208).GetLowNibble1();
+                            long i81v1 = daoFactory.GetDAORohdatenAtIndex(GeräteIndex).GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetLowNibble1();
                             if (i81v1 > 0 && i81v1 < 3)
                             {
                                 if (Helpers.isFahrenheit)
@@ -332,7 +332,7 @@ namespace XamarinDatalayerPCL.Misc
                                 foreach (DAOLiveParameter liveParameter in cC.LiveParameters)
                                 {
 
-                                    if (liveParameter.ParameterID == 674)
+                                    if (liveParameter.ParameterID == (int)EnumParameterID.SK_AN_Settings)
                                     {
                                         i85v1 = Convert.ToInt32(liveParameter.Value);
                                         break;
@@ -383,7 +383,7 @@ namespace XamarinDatalayerPCL.Misc
                             // Uses the high first nibble of register 208 with the same mapping as
                             // the first temperature input: 1 or 2 gives temperature, 3 gives ohm,
                             // anything else gives an empty label.
-                            long i93v1 = daoFactory.GetDAORohdatenAtIndex(GeräteIndex).GetDiagnoseRegisterAtIndex(208).GetHighNibble1();
+                            long i93v1 = daoFactory.GetDAORohdatenAtIndex(GeräteIndex).GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetHighNibble1();
                             if (i93v1 > 0 && i93v1 < 3)
                             {
                                 if (Helpers.isFahrenheit)
@@ -412,7 +412,7 @@ namespace XamarinDatalayerPCL.Misc
                             foreach (DAOLiveParameter liveParameter in cC.LiveParameters)
                             {
 
-                                if (liveParameter.ParameterID == 690)
+                                if (liveParameter.ParameterID == (int)EnumParameterID.SK_AN_Settings2)
                                 {
                                     i97v1 = Convert.ToInt32(liveParameter.Value);
                                     break;
@@ -443,7 +443,7 @@ namespace XamarinDatalayerPCL.Misc
                         case EnumUnit.IM_MultiFunk_LekaIn1:
                             // Reads the low second nibble of register 208. 1 or 2 gives kOhm;
                             // every other value, including 0, gives "--".
-                            long i102v1 = daoFactory.GetDAORohdatenAtIndex(GeräteIndex).GetDiagnoseRegisterAtIndex(208).GetLowNibble2();
+                            long i102v1 = daoFactory.GetDAORohdatenAtIndex(GeräteIndex).GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetLowNibble2();
                             if (i102v1 > 0 && i102v1 < 3)
                             {
                                 UnitText = GetLocalizedString("e_kOhm");
@@ -466,7 +466,7 @@ namespace XamarinDatalayerPCL.Misc
                             foreach (DAOLiveParameter liveParameter in cC.LiveParameters)
                             {
 
-                                if (liveParameter.ParameterID == 706)
+                                if (liveParameter.ParameterID == (int)EnumParameterID.SK_DI_Settings)
                                 {
                                     i106v1 = Convert.ToInt32(liveParameter.Value);
                                     break;
@@ -489,7 +489,7 @@ namespace XamarinDatalayerPCL.Misc
                         case EnumUnit.IM_MultiFunk_LekaIn2:
                             // Reads the high second nibble of register 208, mapped like the low
                             // one: only 1 or 2 gives kOhm.
-                            long i112v1 = daoFactory.GetDAORohdatenAtIndex(GeräteIndex).GetDiagnoseRegisterAtIndex(208).GetHighNibble2();
+                            long i112v1 = daoFactory.GetDAORohdatenAtIndex(GeräteIndex).GetDiagnoseRegisterAtIndex((int)EnumTelID.PDMultifunk).GetHighNibble2();
                             if (i112v1 > 0 && i112v1 < 3)
                             {
                                 UnitText = GetLocalizedString("e_kOhm");

@@ -442,8 +442,7 @@ namespace XamarinDatalayerPCL.Misc
                         // n goes to list index n - 1.
                         if (fastcounter == true)
                         {
-                            DiagrammValues diavals = new XamarinDatalayerPCL.DAO.DiagrammValues(diagrammtimename, value);
-                            daoFactory.GetDAOGeraetSimpleAtIndex(AktuellesGeraet).liveData.werte.ElementAt(info.PositionInListe - 1).Add(diavals);
+                            daoFactory.GetDAOGeraetSimpleAtIndex(AktuellesGeraet).liveData.werte.ElementAt(info.PositionInListe - 1).Add(new XamarinDatalayerPCL.DAO.DiagrammValues(diagrammtimename, value));
                             // Set to -1 so the increment after the loop brings it back to 0. While
                             // in fast mode, slot 0 is always the next slot once slow mode starts.
                             DiagrammZähler = -1;
