@@ -1,6 +1,6 @@
 // Plays the app's part: sets up the dispatcher stand-in and an Application, hands DataCentral the
 // app's database and file services, loads a catalogue and a connected device from plain data
-// files and prints what the jobs make of them.
+// files and prints what DataCentral makes of them.
 // Usage: dotnet run --project example -- <catalogue file> <device file> [language]
 using System.Collections.ObjectModel;
 using System.Globalization;

@@ -134,7 +134,7 @@ namespace XamarinDatalayerPCL.Tests
     }
 
     [Fact]
-    public void FailingJobIsLoggedInINTError()
+    public void FailingCallIsLoggedInINTError()
     {
       var dc = Session.Central(Session.Catalogue());
       Assert.Equal("", dc.GetArticelNr(5) ?? "");
